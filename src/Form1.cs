@@ -1,5 +1,6 @@
 using MySql.Data.MySqlClient;
 using System;
+using System.Configuration;
 using System.Data;
 using System.Text;
 using System.Windows.Forms;
@@ -11,7 +12,7 @@ namespace LockYourMQTTSubPortYeah
     public partial class Form1 : Form
     {
         MqttClient client;
-        MySqlConnection connection = new MySqlConnection(@"datasource=203.0.113.10;port=3306;Initial Catalog='test_log';username=<db-user>;password=<db-password>;charset=utf8;");
+        MySqlConnection connection = new MySqlConnection(ConfigurationManager.ConnectionStrings["test_log"].ConnectionString);
         public Form1()
         {
             InitializeComponent();
@@ -131,7 +132,7 @@ namespace LockYourMQTTSubPortYeah
 
             string user = "<mqtt-user>";
             string passcode = "<mqtt-password>";
-            string server = "203.0.113.10";
+            string server = ConfigurationManager.AppSettings["MqttBroker"];
 
             // Each call builds a new client and handler; the old client is replaced without being
             // disconnected.

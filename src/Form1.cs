@@ -20,11 +20,9 @@ namespace LockYourMQTTSubPortYeah
 
         private void Form1_Load(object sender, EventArgs e)
         {
-            // Connects before the database is opened, so a message that arrives in between reaches
-            // Insert on a closed connection.
-            connecttomqtt();
             connection.Open();
             SelectMySQL(connection, (DataGridView)Controls.Find("DataGridViewMqtt", true)[0]);
+            connecttomqtt();
         }
 
         /// <summary>
@@ -36,9 +34,6 @@ namespace LockYourMQTTSubPortYeah
         {
             var msg = Encoding.UTF8.GetString(e.Message);
             SetText(msg);
-            // Uses the single shared connection from a background thread while the UI thread may
-            // also be reading from it in SelectMySQL.
-            Insert(msg);
             DataGridViewX(e.Topic, msg);
         }
 
@@ -107,6 +102,7 @@ namespace LockYourMQTTSubPortYeah
             }
             else
             {
+                Insert(msg);
                 SelectMySQL(connection, (DataGridView)Controls.Find("DataGridViewMqtt", true)[0]);
             }
 
@@ -134,8 +130,11 @@ namespace LockYourMQTTSubPortYeah
             string passcode = "<mqtt-password>";
             string server = ConfigurationManager.AppSettings["MqttBroker"];
 
-            // Each call builds a new client and handler; the old client is replaced without being
-            // disconnected.
+            // Each call builds a new client and handler; the old client is disconnected first.
+            if (client != null && client.IsConnected)
+            {
+                client.Disconnect();
+            }
             client = new MqttClient(server); //Server ip
                                              // register a callback-function (we have to implement, see below) which is called by the library when a message was received
             client.MqttMsgPublishReceived += client_MqttMsgPublishReceived;

@@ -63,6 +63,21 @@ namespace Tests
             Assert.Equal(0L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM mqtt WHERE Message = @msg", msg)));
         }
 
+        [Fact]
+        public void ConnectButton_ReconnectsAndLogsEachMessageOnce()
+        {
+            form.Show();
+            Find<Button>("button1").PerformClick();
+            string msg = "connect " + Guid.NewGuid();
+
+            PublishAndWait(msg);
+            Pump(() => false, 1000);
+
+            Assert.Equal(msg, Find<TextBox>("txtSUBbox").Text);
+            Assert.Equal(msg, Grid().Rows[0].Cells["Message"].Value);
+            Assert.Equal(1L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM mqtt WHERE Message = @msg", msg)));
+        }
+
         T Find<T>(string name) where T : Control
         {
             return (T)form.Controls.Find(name, true)[0];

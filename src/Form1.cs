@@ -140,9 +140,9 @@ namespace LockYourMQTTSubPortYeah
             client.MqttMsgPublishReceived += client_MqttMsgPublishReceived;
 
             // Generate a random Text for the client id
-            string Gtext = "client_" + Guid.NewGuid().ToString();
+            string clientId = "client_" + Guid.NewGuid().ToString();
 
-            client.Connect(Gtext, user, passcode);
+            client.Connect(clientId, user, passcode);
 
             // QoS 0, so messages missed while disconnected are not redelivered.
             client.Subscribe(new string[] { "mqtt" }, new byte[] { 0 });

@@ -34,7 +34,7 @@ namespace LockYourMQTTSubPortYeah
         {
             var msg = Encoding.UTF8.GetString(e.Message);
             SetText(msg);
-            DataGridViewX(e.Topic, msg);
+            UpdateDataGridView(e.Topic, msg);
         }
 
         private void Form1_FormClosing(object sender, FormClosingEventArgs e)
@@ -93,11 +93,11 @@ namespace LockYourMQTTSubPortYeah
         }
 
 
-        private void DataGridViewX(string topic, string msg)
+        private void UpdateDataGridView(string topic, string msg)
         {
             if (this.InvokeRequired == true)
             {
-                DataGridViewCallback d = new DataGridViewCallback(DataGridViewX);
+                DataGridViewCallback d = new DataGridViewCallback(UpdateDataGridView);
                 this.Invoke(d, new object[] { topic, msg });
             }
             else
